@@ -1,0 +1,25 @@
+using GameJam2026.scripts.player;
+using Godot;
+
+namespace GameJam2026.scripts.scenes;
+
+public partial class SceneInstance : Node2D
+{
+    /// <summary>
+    /// Template stays the same object as m, so WorldScale and Template always read one template.
+    /// </summary>
+    private SceneTemplate m;
+    public readonly SceneTemplate Template;
+    public SceneInstance(SceneTemplate template) { m = template; Template = m; }
+    public required ShaderMaterial RedShader { get; set; }
+    public required ShaderMaterial GreenShader { get; set; }
+    public required ShaderMaterial BlueShader { get; set; }
+    public float WorldScale => m.WorldScale;
+    /// <summary>
+    /// Required init members must be set in the object initializer wherever a SceneInstance is
+    /// built.
+    /// </summary>
+    public required PhysicsPlayer Player { get; init; }
+    public required SceneManager SceneManager { get; init; }
+
+}
