@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameJam2026.Host;
+using Godot;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GameJam2026.Tests;
+
+/// <summary>Starts the host afresh in a folder of its own, so config.bin is written there.</summary>
+public abstract class Game
+{
+    protected Game()
+    {
+        Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory("game").FullName);
+        Program.Start();
+    }
+
+    protected static void Run(params string[] lines)
+    {
+        foreach (var line in lines) Program.Run(line);
+    }
+
+    protected static Node Scene => Program.Tree.CurrentScene;
+
+    protected static T Find<T>(string name) where T : Node => (T)Program.Tree.Root.FindChild(name);
+
+    protected static T[] All<T>() where T : Node => Nodes(Program.Tree.Root).OfType<T>().ToArray();
+
+    private static Node[] Nodes(Node node) => node.GetChildren().SelectMany(child => Nodes(child).Prepend(child)).ToArray();
+}
