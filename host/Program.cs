@@ -100,7 +100,7 @@ public static class Program
         Node2D node2D => $" at {node2D.GlobalPosition}" + (node2D.RotationDegrees == 0 ? "" : $" rotation {node2D.RotationDegrees}"),
         Label label => $" text \"{label.Text?.Replace("\n", " / ")}\"",
         Godot.Range range => $" value {range.Value}",
-        ColorRect rect => $" color {rect.Color}",
+        ColorRect rect => $" color {rect.Color} modulate {rect.Modulate}",
         _ => ""
     };
 }

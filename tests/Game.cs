@@ -12,9 +12,13 @@ namespace GameJam2026.Tests;
 /// <summary>Starts the host afresh in a folder of its own, so config.bin is written there.</summary>
 public abstract class Game
 {
+    /// <summary>What the game and the host print.</summary>
+    protected readonly StringWriter Output = new();
+
     protected Game()
     {
         Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory("game").FullName);
+        Console.SetOut(Output);
         Program.Start();
     }
 

@@ -14,16 +14,25 @@ public partial class ConfigurationManager : Node
 	/// </summary>
 	public ConfigurationManager()
 	{
+		_config = Load();
+	}
+
+	/// <summary>
+	/// Reads config.bin, or gives the defaults when it does not exist; the windows read their tint
+	/// this way too.
+	/// </summary>
+	public static Configuration Load()
+	{
 		if (File.Exists("config.bin"))
 		{
 			using (FileStream fs = File.OpenRead("config.bin"))
 			{
-				_config = MessagePack.MessagePackSerializer.Deserialize<Configuration>(fs);
+				return MessagePack.MessagePackSerializer.Deserialize<Configuration>(fs);
 			}
 		}
 		else
 		{
-			_config = new Configuration();
+			return new Configuration();
 		}
 	}
 

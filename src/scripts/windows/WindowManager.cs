@@ -8,14 +8,15 @@ namespace GameJam2026.scripts.windows;
 public partial class WindowManager : Godot.Node2D
 {
     /// <summary>
-    /// Nothing here assigns the camera, config or tint, so _Process and the tint step stay inert
-    /// until other code sets them.
+    /// _EnterTree opens the window and assigns the camera, config, tint and overlay; until then
+    /// _Process and _Input do nothing.
     /// </summary>
     private Camera2D _camera2D;
     private Configuration _config;
     private Vector2I _dragOffset;
     private Vector2 _scaledBounds;
     private Vector2 _sceneGlobalPos;
+    public ReferenceRect DefaultRect;
     public bool IsDragging = false;
     [Export]
     public float KeyboardMoveSpeed = 800f;
@@ -51,6 +52,34 @@ public partial class WindowManager : Godot.Node2D
         }
 
         return new Color(1, 1, 1, 1);
+    }
+
+    /// <summary>
+    /// Opens the window at the screen position of its colour's default rect, placed as the
+    /// SceneInstance is, with the camera, the tint and the overlay, which is black until the scene
+    /// starts.
+    /// </summary>
+    public override void _EnterTree()
+    {
+        _config = ConfigurationManager.Load();
+        _sceneGlobalPos = SceneManager.Scene.Template.SceneGlobalPos;
+        _camera2D = new Camera2D { AnchorMode = Camera2D.AnchorModeEnum.FixedTopLeft };
+        tint = new ColorRect { Size = WindowSize, Color = new Color(1, 1, 1, 0), Modulate = WindowColorToColor(WindowColor) };
+        Overlay = new ColorRect { Size = WindowSize, Color = new Color(0, 0, 0, 1) };
+        var layer = new CanvasLayer();
+        layer.AddChild(tint);
+        layer.AddChild(Overlay);
+        Window = new Window
+        {
+            Size = WindowSize,
+            Unresizable = true,
+            Position = (Vector2I)(DefaultRect.Position * WindowScale + _sceneGlobalPos)
+        };
+        Window.AddChild(_camera2D);
+        Window.AddChild(layer);
+        AddChild(Window);
+        SceneManager.SceneStart += FadeOut;
+        SceneManager.SceneEnd += FadeIn;
     }
 
     public override void _Process(double delta)

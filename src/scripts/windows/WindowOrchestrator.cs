@@ -40,6 +40,7 @@ public partial class WindowOrchestrator : Node
             {
                 WindowColor = winCol,
                 SceneManager = SceneManager,
+                DefaultRect = tempDefault,
             };
             AddChild(winMan);
             Windows.Add(winMan);
