@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using GameJam2026.Host;
+using GameJam2026.scripts.player;
 using Godot;
 using Xunit;
 
@@ -28,6 +29,17 @@ public abstract class Game
     }
 
     protected static Node Scene => Program.Tree.CurrentScene;
+
+    protected static PhysicsPlayer Player => All<PhysicsPlayer>().Single();
+
+    protected static bool Playing(string sound) =>
+        Player.GetChildren().OfType<AudioStreamPlayer>().Single(player => player.Stream.ResourcePath.EndsWith(sound)).Playing;
+
+    /// <summary>Runs frames until done is true, for at most 10 s.</summary>
+    protected static void WaitUntil(Func<bool> done)
+    {
+        for (var frame = 0; frame < 600 && !done(); frame++) Program.Wait(1 / 60.0);
+    }
 
     protected static T Find<T>(string name) where T : Node => (T)Program.Tree.Root.FindChild(name);
 

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using GameJam2026.scripts.config;
-using GameJam2026.scripts.player;
 using GameJam2026.scripts.scenes;
 using GameJam2026.Host;
 using Godot;
@@ -16,10 +15,9 @@ public class WindowTests : Game
 {
     private static Window Red => All<WindowManager>().Single(manager => manager.WindowColor == WindowColor.Red).Window;
     private static Window Green => All<WindowManager>().Single(manager => manager.WindowColor == WindowColor.Green).Window;
-    private static PhysicsPlayer Player => All<PhysicsPlayer>().Single();
 
     [Fact]
-    public void GameStartOpensAWindowPerDefaultRectAndFadesItsOverlayOut()
+    public void GameStartOpensAWindowPerDefaultRectWhoseOverlayFadesOutAndBackIn()
     {
         Run("press Start");
         var managers = All<WindowManager>();
@@ -31,6 +29,9 @@ public class WindowTests : Game
         Assert.All(managers, manager => Assert.Equal(1, manager.Overlay.Color.A));
         Program.Wait(3.1);
         Assert.All(managers, manager => Assert.Equal(0, manager.Overlay.Color.A));
+        Run("press Reset");
+        Program.Wait(0.8);
+        Assert.All(managers, manager => Assert.Equal(1, manager.Overlay.Color.A));
     }
 
     [Fact]
@@ -81,7 +82,7 @@ public class WindowTests : Game
         Assert.Equal(1u, Player.CollisionMask);
         var game = Scene;
         Program.Wait(1.1);
-        Assert.Contains(Player.GetChildren().OfType<AudioStreamPlayer>(), sound => sound.Stream.ResourcePath.EndsWith("warning.ogg") && sound.Playing);
+        Assert.True(Playing("warning.ogg"));
         Program.Wait(5);
         Assert.Contains("Suffocated", Output.ToString());
         Assert.NotSame(game, Scene);

@@ -20,9 +20,9 @@ public partial class SceneManager : Node2D
         // on Scene.Player.
         Scene = Level?.Instantiate<SceneTemplate>()?.Instantiate(this);
         AddChild(Scene);
-        // The handler is never removed and the singleton outlives scene changes, so each reloaded
-        // SceneManager adds one more subscriber.
-        StaticSceneManager.instance.EndRound += (sender, args) => EndScene(false);
+        // The singleton outlives scene changes, so the handler is removed again in _ExitTree and
+        // only the SceneManager in the tree ends the round.
+        StaticSceneManager.instance.EndRound += OnEndRound;
         deathSound = new AudioStreamPlayer2D();
         winSound = new AudioStreamPlayer2D();
         AddChild(deathSound);
@@ -30,6 +30,13 @@ public partial class SceneManager : Node2D
     }
 
     
+    public override void _ExitTree()
+    {
+        StaticSceneManager.instance.EndRound -= OnEndRound;
+    }
+
+    private void OnEndRound(object sender, System.EventArgs args) => EndScene(false);
+
     [Signal]
     public delegate void SceneEndEventHandler(float fade);
 
@@ -43,7 +50,8 @@ public partial class SceneManager : Node2D
 
     public void StartScene()
     {
-        GetTree().CreateTween().TweenInterval(1.0).Finished += () =>
+        // Bound to this node, so a scene left within the first second does not start.
+        CreateTween().TweenInterval(1.0).Finished += () =>
         {
             EmitSignalSceneStart(2.0f);
         };
