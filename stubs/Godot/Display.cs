@@ -30,7 +30,7 @@ public class Window : Node
 
 public static class DisplayServer
 {
-    public enum WindowMode { Windowed, Minimized, Maximized, Fullscreen, ExclusiveFullscreen }
+    public enum WindowMode { Windowed, Maximized, Fullscreen }
 
     private static Vector2I _mouse;
 
