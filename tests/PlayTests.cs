@@ -17,7 +17,9 @@ public class PlayTests : Game
         Run("press Start");
         Program.Wait(0.5);
         var sprite = All<AnimatedSprite2D>().Single();
-        Run("action playerLeft down", "action playerLeft up", "action playerRight down");
+        Run("action playerLeft down", "action playerLeft up");
+        Assert.True(sprite.FlipH);
+        Run("action playerRight down");
         Program.Wait(0.1);
         Assert.Equal(300 * Scale, Player.Velocity.X, 3);
         Assert.False(sprite.FlipH);
@@ -89,7 +91,7 @@ public class PlayTests : Game
     public void PauseMenuResetsTheLevelAgainAndAgainAndExitsToTheMenu()
     {
         Run("press Start");
-        foreach (var round in new[] { 1, 2 })
+        for (var round = 0; round < 2; round++)
         {
             var game = Scene;
             Run("press Reset");
