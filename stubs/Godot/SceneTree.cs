@@ -52,8 +52,8 @@ public class SceneTree : GodotObject
     public bool Iteration(double delta)
     {
         Delta = delta;
-        foreach (var node in Nodes().Where(node => node.GetTree() == this)) node._PhysicsProcess(delta);
         var nodes = Nodes();
+        foreach (var node in nodes.Where(node => node.GetTree() == this)) node._PhysicsProcess(delta);
         foreach (var area in nodes.OfType<Area2D>())
         foreach (var body in nodes.OfType<CharacterBody2D>())
         {
