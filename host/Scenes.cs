@@ -64,7 +64,7 @@ public static class Scenes
     private static ReferenceRect Rect(float x, float y) => new() { Position = new Vector2(x, y), Size = new Vector2(1000, 700) };
 
     /// <summary>
-    /// A 2000x1400 level: a floor at y 1000, a red 80x20 platform at (600, 800) under the spawn point, a kill area
+    /// A 2000x1400 level: a floor at y 1000, a red 80x20 platform centred on (600, 800) under the spawn point, a kill area
     /// on the floor to the right, the victory box on the floor to the left, and default windows for red and green.
     /// </summary>
     private static Node Level(int number, PackedScene next, bool nextIsLevel)

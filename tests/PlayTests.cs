@@ -45,8 +45,8 @@ public class PlayTests : Game
         var strips = All<FragmentedCollider>().Single().GetChildren().OfType<StaticBody2D>().ToArray();
         Assert.Equal(new[] { 32f, 32f, 16f }, strips.Select(strip => ((RectangleShape2D)strip.GetChildren().OfType<CollisionShape2D>().Single().Shape).Size.X));
         Assert.All(strips, strip => Assert.Equal(0b10u, strip.CollisionLayer));
-        // Standing on the platform at y 800 of the level: the player's centre is 40 above it.
-        Assert.Equal(10.8f + 760 * Scale, Player.GlobalPosition.Y, 2);
+        // The platform's shape is centred on y 800 of the level, so its top is at 790 and the player's centre 40 above.
+        Assert.Equal(10.8f + 750 * Scale, Player.GlobalPosition.Y, 2);
         Run("mouse 300 330 down", "mouse 1400 900 move", "mouse 1400 900 up");
         Program.Wait(1);
         Assert.Equal(10.8f + 960 * Scale, Player.GlobalPosition.Y, 2);

@@ -15,15 +15,17 @@ public partial class FragmentedCollider : Node2D
 	public override void _EnterTree()
 	{
 		var rect2 = _area.Shape.GetRect();
+		// The strips start where the shape's rect does: the shape node's position plus the rect's offset.
+		var start = _area.Position + rect2.Position;
 
 		const int width = 32;
 		float n = rect2.Size.X; 
 		// Uses strictly greater, so a width of exactly 32 gives one body, not an extra empty one.
 		for (; n > width; n -= width)
 		{
-			AddChild(CreateBodyFromRect(new Rect2(rect2.Size.X-n,0,width,rect2.Size.Y), _layer));
+			AddChild(CreateBodyFromRect(new Rect2(start.X+rect2.Size.X-n,start.Y,width,rect2.Size.Y), _layer));
 		}
-		AddChild(CreateBodyFromRect(new Rect2(rect2.Size.X-n,0,n,rect2.Size.Y), _layer));
+		AddChild(CreateBodyFromRect(new Rect2(start.X+rect2.Size.X-n,start.Y,n,rect2.Size.Y), _layer));
 	}
 
 	static private StaticBody2D CreateBodyFromRect(Rect2 rect2, int layer)
