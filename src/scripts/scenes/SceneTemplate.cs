@@ -166,9 +166,9 @@ public partial class SceneTemplate : Node2D
 
         if (_killNodes != null) {
             // Only children whose exact type is Area2D become hazards, so subclasses and other
-            // node types are skipped. Each one is duplicated again, and its signal is wired on
+            // node types are skipped. Each one is duplicated, and its signal is wired on
             // that copy.
-            foreach (var nodos in _killNodes?.Duplicate(15).GetChildren()) {
+            foreach (var nodos in _killNodes?.GetChildren()) {
                 if (nodos.GetType() == typeof(Area2D)) {
                     Area2D nodou = (Area2D) nodos.Duplicate(15);
                     nodou.BodyEntered += (body) => {
