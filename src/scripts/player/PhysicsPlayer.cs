@@ -6,9 +6,9 @@ namespace GameJam2026.scripts.player;
 
 public partial class PhysicsPlayer : CharacterBody2D
 {
-    private readonly SceneManager p;
+    private readonly SceneManager _sceneManager;
     public const float JumpVelocity = -800.0f;
-    public const float SideWaysAcceleration = 3000.0f;
+    public const float SidewaysAcceleration = 3000.0f;
     public const float StopSidewaysAcceleration = 3000;
     public const float MaxSidewaysSpeed = 300;
 
@@ -22,7 +22,7 @@ public partial class PhysicsPlayer : CharacterBody2D
     private CollisionShape2D _collisionShape2D;
     private AnimatedSprite2D _sprite;
 
-    public DateTime LastMillisFlash; 
+    public DateTime LastFlashTime; 
     public DateTime LastTimeInWindow;
     public bool Locked = false;
     [Signal]
@@ -30,7 +30,7 @@ public partial class PhysicsPlayer : CharacterBody2D
 
     public PhysicsPlayer(SceneManager sceneManager)
     {
-        p = sceneManager;
+        _sceneManager = sceneManager;
         _collisionShape2D = new CollisionShape2D()
         {
             Shape = new RectangleShape2D
@@ -112,7 +112,7 @@ public partial class PhysicsPlayer : CharacterBody2D
         {
             // Jump speed scales with the square root of WorldScale, so jump height (v²/2g) grows
             // linearly with the world when gravity scales with it too.
-            velocity.Y = JumpVelocity * Mathf.Sqrt(p.Scene.WorldScale);
+            velocity.Y = JumpVelocity * Mathf.Sqrt(_sceneManager.Scene.WorldScale);
             jumpSound.Play();
         }
 
@@ -123,17 +123,17 @@ public partial class PhysicsPlayer : CharacterBody2D
         {
             velocity.X = Math.Min(
                 Math.Max(
-                    -MaxSidewaysSpeed*p.Scene.WorldScale,
-                    velocity.X + inputVector.X*SideWaysAcceleration*p.Scene.WorldScale*(float)delta
+                    -MaxSidewaysSpeed*_sceneManager.Scene.WorldScale,
+                    velocity.X + inputVector.X*SidewaysAcceleration*_sceneManager.Scene.WorldScale*(float)delta
                 ),
-                MaxSidewaysSpeed*p.Scene.WorldScale
+                MaxSidewaysSpeed*_sceneManager.Scene.WorldScale
             );
         }
         else
         {
             // Reads Velocity rather than velocity, so any velocity.X set by the jump branch is
             // ignored here; only Y changes from that step survive.
-            velocity.X = Mathf.MoveToward(Velocity.X, 0, StopSidewaysAcceleration*p.Scene.WorldScale*(float)delta);
+            velocity.X = Mathf.MoveToward(Velocity.X, 0, StopSidewaysAcceleration*_sceneManager.Scene.WorldScale*(float)delta);
         }
 
         // We need to play the walking sound
@@ -163,8 +163,7 @@ public partial class PhysicsPlayer : CharacterBody2D
 
         if (onFloor)
         {
-            // Subtracting the value from itself resets the counter to zero.
-            framesOffFloor -= framesOffFloor;
+            framesOffFloor = 0;
         }
         else
         {
@@ -177,24 +176,24 @@ public partial class PhysicsPlayer : CharacterBody2D
         if (Input.IsActionJustPressed("reset"))
         {
             // Deferred so the scene is not torn down in the middle of this physics step.
-            p.CallDeferred(SceneManager.MethodName.EndScene, false);
+            _sceneManager.CallDeferred(SceneManager.MethodName.EndScene, false);
         }
     }
 
     private void SelectCorrectMask()
     {
-        var windows = p.GetWindowBoundingBoxes();
+        var windows = _sceneManager.GetWindowBoundingBoxes();
         // The mask is rebuilt from zero each frame so a colour layer drops out as soon as the
         // player leaves that window; layer 1 always stays solid.
         CollisionMask = 0;
         SetCollisionMaskValue(1,true);
-        var scaleFwd = _collisionShape2D.GlobalScale;
-        var box = ((RectangleShape2D)_collisionShape2D.Shape).GetRect();
-        var sizeFwd = box.Size * scaleFwd;
+        var shapeScale = _collisionShape2D.GlobalScale;
+        var box = _collisionShape2D.Shape.GetRect();
+        var shapeSize = box.Size * shapeScale;
         // Box position is the rect's top-left offset (minus half the size) scaled, so the rect is
         // centred on the shape in global space.
-        var posFrw = _collisionShape2D.GlobalPosition + box.Position * scaleFwd;
-        var boundingBox = new Rect2(posFrw, sizeFwd);
+        var shapePosition = _collisionShape2D.GlobalPosition + box.Position * shapeScale;
+        var boundingBox = new Rect2(shapePosition, shapeSize);
         foreach (var (area, color) in windows)
         {
             if (!IsInBounds(area,boundingBox)) continue;
@@ -215,7 +214,7 @@ public partial class PhysicsPlayer : CharacterBody2D
         if (GetCollisionMaskValue(2) || GetCollisionMaskValue(3) || GetCollisionMaskValue(4))
         {
             LastTimeInWindow = DateTime.Now;
-            LastMillisFlash = DateTime.Now;
+            LastFlashTime = DateTime.Now;
         }
         else
         {
@@ -225,17 +224,17 @@ public partial class PhysicsPlayer : CharacterBody2D
             {
                 GD.Print("Suffocated");
                 alreadyKilled = true;
-                p.CallDeferred(SceneManager.MethodName.EndScene, false);
+                _sceneManager.CallDeferred(SceneManager.MethodName.EndScene, false);
             }
         }
         
         // Flash interval shrinks by 1 ms per 5 ms outside a window, floored at 50 ms: after 2000
         // ms out it is 600 ms, after 4750 ms it reaches the floor.
-        if ((DateTime.Now - LastMillisFlash).TotalMilliseconds > Math.Max(1000 - (DateTime.Now - LastTimeInWindow).TotalMilliseconds/5, 50))
+        if ((DateTime.Now - LastFlashTime).TotalMilliseconds > Math.Max(1000 - (DateTime.Now - LastTimeInWindow).TotalMilliseconds/5, 50))
         {
-            p.Windows?.Hit();
+            _sceneManager.Windows?.Hit();
             hitSound.Play();
-            LastMillisFlash = DateTime.Now;
+            LastFlashTime = DateTime.Now;
         }
     }
     
