@@ -22,8 +22,8 @@ public partial class NextScene : Node2D
         if (IsLevel)
         {
             var scene = GD.Load<PackedScene>("res://game.tscn");
-            var menu = scene.Instantiate<SceneManager>();
-            menu.Level = Scene;
+            var game = scene.Instantiate<SceneManager>();
+            game.Level = Scene;
 
             var tween = CreateTween();
             tween.TweenProperty(Label, "text", $"Level {LevelNumber}: complete", 1);
@@ -33,7 +33,7 @@ public partial class NextScene : Node2D
             tween.Finished += () =>
             {
                 // Deferred so the scene change does not run during the tween callback.
-                GetTree().CallDeferred(SceneTree.MethodName.ChangeSceneToNode, menu);
+                GetTree().CallDeferred(SceneTree.MethodName.ChangeSceneToNode, game);
             };
 
 

@@ -5,16 +5,12 @@ namespace GameJam2026.scripts.scenes;
 
 public partial class SceneInstance : Node2D
 {
-    /// <summary>
-    /// Template stays the same object as m, so WorldScale and Template always read one template.
-    /// </summary>
-    private SceneTemplate m;
     public readonly SceneTemplate Template;
-    public SceneInstance(SceneTemplate template) { m = template; Template = m; }
+    public SceneInstance(SceneTemplate template) { Template = template; }
     public required ShaderMaterial RedShader { get; set; }
     public required ShaderMaterial GreenShader { get; set; }
     public required ShaderMaterial BlueShader { get; set; }
-    public float WorldScale => m.WorldScale;
+    public float WorldScale => Template.WorldScale;
     /// <summary>
     /// Required init members must be set in the object initializer wherever a SceneInstance is
     /// built.

@@ -86,9 +86,9 @@ public partial class SceneManager : Node2D
     /// <summary>
     /// Returns every Window's position and color.
     /// </summary>
-    public System.Collections.Generic.List<(Rect2I area, WindowColor)> GetWindowBoundingBoxes()
+    public List<(Rect2I area, WindowColor)> GetWindowBoundingBoxes()
     {
-        var result = new System.Collections.Generic.List<(Rect2I, WindowColor)>();
+        var result = new List<(Rect2I, WindowColor)>();
         foreach (var windowManager in Windows.Windows)
         {
             // Managers whose window is not created yet are skipped, so the list can be shorter

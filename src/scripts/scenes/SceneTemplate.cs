@@ -168,17 +168,17 @@ public partial class SceneTemplate : Node2D
             // Only children whose exact type is Area2D become hazards, so subclasses and other
             // node types are skipped. Each one is duplicated, and its signal is wired on
             // that copy.
-            foreach (var nodos in _killNodes?.GetChildren()) {
-                if (nodos.GetType() == typeof(Area2D)) {
-                    Area2D nodou = (Area2D) nodos.Duplicate(15);
-                    nodou.BodyEntered += (body) => {
+            foreach (var node in _killNodes.GetChildren()) {
+                if (node.GetType() == typeof(Area2D)) {
+                    Area2D killArea = (Area2D) node.Duplicate(15);
+                    killArea.BodyEntered += (body) => {
                         if (body.GetType() == typeof(PhysicsPlayer)){
                             // Touching a hazard ends the scene with false, which sets it apart
                             // from the victory box that passes true.
                             manager.CallThreadSafe(SceneManager.MethodName.EndScene, false);
                         }
                     };
-                    instanced.AddChild(nodou);
+                    instanced.AddChild(killArea);
                 }
             }
         };
