@@ -218,11 +218,8 @@ public partial class WindowManager : Godot.Node2D
         }
         else if (@event is InputEventMouseMotion && IsDragging)
         {
-            if (@event is InputEventMouseMotion && IsDragging)
-            {
-                var newPos = DisplayServer.MouseGetPosition() - _dragOffset;
-                Window.Position = ClampWindowPosition(newPos);
-            }
+            var newPos = DisplayServer.MouseGetPosition() - _dragOffset;
+            Window.Position = ClampWindowPosition(newPos);
         }
     }
 

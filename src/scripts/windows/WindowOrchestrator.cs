@@ -25,7 +25,7 @@ public partial class WindowOrchestrator : Node
         {
             // Any colour outside the three listed throws, so adding a colour means adding a case
             // here.
-            var tempDefault = winCol switch
+            var defaultRect = winCol switch
             {
                 WindowColor.Red => SceneManager.Scene?.Template?.RedDefault,
                 WindowColor.Green => SceneManager.Scene?.Template?.GreenDefault,
@@ -33,14 +33,14 @@ public partial class WindowOrchestrator : Node
                 _ => throw new System.ArgumentOutOfRangeException()
             };
 
-            if (tempDefault == null)
+            if (defaultRect == null)
                 continue;
             
             var winMan = new WindowManager
             {
                 WindowColor = winCol,
                 SceneManager = SceneManager,
-                DefaultRect = tempDefault,
+                DefaultRect = defaultRect,
             };
             AddChild(winMan);
             Windows.Add(winMan);
