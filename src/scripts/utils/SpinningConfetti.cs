@@ -9,7 +9,6 @@ namespace GameJam2026.scripts.utils
         [Export] private int InitialRotation;
         [Export] private Button btn;
         private DateTime lastRotate = DateTime.Now;
-        private bool fired;
 
         public override void _Ready()
         {
